@@ -142,7 +142,7 @@ namespace Nop.Plugin.Payments.Nexi
     /// Order payload sent to the hosted payment page. Amount is a string, so the caller decides its
     /// exact format; nothing here converts a decimal.
     /// </summary>
-    public class NexiOrder
+    public partial class NexiOrder
     {
         /// <summary>
         /// Operation.OrderId and POrder.OrderId read this value back in payment results, which is

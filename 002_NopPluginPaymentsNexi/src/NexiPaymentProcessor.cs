@@ -182,7 +182,7 @@ namespace Nop.Plugin.Payments.Nexi
                     OrderId = order.Id,
                     CreatedOnUtc = DateTime.UtcNow,
                     DisplayToCustomer = false,
-                    Note = "Nexi paymentId=" + paymentId
+                    Note = "Nexi paymentid=" + paymentId
                 };
                 await _orderService.InsertOrderNoteAsync(orderNote);
 
@@ -294,7 +294,7 @@ namespace Nop.Plugin.Payments.Nexi
 
             if (response.IsSuccessful)
             {               
-                var status = refundPaymentRequest.AmountToRefund > 0 ? PaymentStatus.PartiallyRefunded : PaymentStatus.Refunded;
+                var status = refundPaymentRequest.IsPartialRefund ? PaymentStatus.PartiallyRefunded : PaymentStatus.Refunded;
                 OrderNote orderNote = new OrderNote
                 {
                     OrderId = refundPaymentRequest.Order.Id,

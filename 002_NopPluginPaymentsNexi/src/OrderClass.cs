@@ -13,24 +13,19 @@ namespace Nop.Plugin.Payments.Nexi
 
     public partial class NexiOrder
     {
-        [JsonProperty("orderId")]
-        public string orderId { get; set; }
-
-        [JsonProperty("amount")]
-        public string amount { get; set; }
-
-        [JsonProperty("currency")]
-        public string currency { get; set; }
-
         [JsonProperty("items", NullValueHandling = NullValueHandling.Ignore)]
         public List<Item> items { get; set; }
         
         [JsonProperty("billingAddress", NullValueHandling = NullValueHandling.Ignore)]
         public BillingAddress billingAddress { get; set; }
 
-        [JsonProperty("transactionSummary", NullValueHandling = NullValueHandling.Ignore)]
-        public List<TransactionSummary> transactionSummary { get; set; } = new List<TransactionSummary>();
+    }
 
+    /// <summary>
+    /// One line of the order's items; nothing fills it yet.
+    /// </summary>
+    public class Item
+    {
     }
 
     public class BillingAddress

@@ -4,7 +4,6 @@ using Nop.Core;
 using Nop.Core.Domain.Orders;
 using Nop.Plugin.Payments.CardLink.Models;
 using Nop.Services.Configuration;
-using Nop.Services.Extensions;
 using Nop.Services.Localization;
 using Nop.Services.Orders;
 using Nop.Services.Payments;

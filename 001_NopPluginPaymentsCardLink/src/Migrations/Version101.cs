@@ -50,7 +50,7 @@ public class Version101 : AutoReversingMigration
             ["Plugins.Payments.CardLink.Fields.InterestRate"] = "Ετιτόκιο",
             ["Plugins.Payments.CardLink.Fields.InterestRate.Hint"] = "Εισάγετε το ετιτόκιο αν οι δοσεις είναι με τόκο , ή βάλτε 0 για να είναι πάντα άτοκες",
             ["Plugins.Payments.CardLink.Info.InterestInfo"] = "Μπορείτε να ορίσετε τις {0} δόσεις απο εδώ : ",
-            ["Plugins.Payments.CardLink.Info.installmentsTitle"] = "Δόσεις",
+            ["Plugins.Payments.CardLink.Info.installmentsTitle"] = "{1} δόσεις των {0}",
             ["Plugins.Payments.CardLink.Info.InterestFree"] = "άτοκες",
             ["Plugins.Payments.CardLink.Info.Interest"] = "έντοκες",
             ["Plugins.Payments.CardLink.Info.OneTime"] = "Εφάπαξ",

@@ -2,10 +2,8 @@ using System.ComponentModel.DataAnnotations;
 
 namespace Nop.Plugin.Payments.CardLink.Models
 {
-    public class PayModel
+    public partial record PayModel
     {
-        public string BankUrl { get; set; }
-
         public string GotoURL { get; set; }
 
         public string cpn { get; set; }
@@ -15,8 +13,6 @@ namespace Nop.Plugin.Payments.CardLink.Models
         public string expyear { get; set; }
 
         public string expmonth { get; set; }
-
-        public string Currency { get; set; }
 
         public string cvv { get; set; }
     }

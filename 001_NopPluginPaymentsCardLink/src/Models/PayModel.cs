@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Mvc.Rendering;
 using Nop.Services.Configuration;
 using Nop.Services.Directory;
 using Nop.Services.Localization;
-using Nop.Services.Security;
 using Nop.Web.Framework.Models;
 
 namespace Nop.Plugin.Payments.CardLink.Models
@@ -12,7 +11,7 @@ namespace Nop.Plugin.Payments.CardLink.Models
     /// because it is sent as posted text, and Digest is computed over the other fields, so changing
     /// any value after signing invalidates it.
     /// </summary>
-    public record PayModel : BaseNopModel
+    public partial record PayModel : BaseNopModel
     {
         #region Properties
 
