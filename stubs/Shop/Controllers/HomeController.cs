@@ -66,8 +66,10 @@ public class HomeController(List<PluginDescriptor> plugins, IWorkContext workCon
             if (!await payment.HidePaymentMethodAsync(cart))
                 methods.Add(new MethodModel(descriptor, payment, await payment.GetPaymentMethodDescriptionAsync(), await payment.GetAdditionalHandlingFeeAsync(cart)));
         ViewBag.Total = (await orderTotalCalculationService.GetShoppingCartTotalAsync(cart)).shoppingCartTotal;
-        ViewBag.Chosen = plugins.Installed<IPaymentMethod>(HttpContext.RequestServices)
-            .FirstOrDefault(p => p.Descriptor.SystemName == (method ?? methods.FirstOrDefault()?.Descriptor.SystemName));
+        method ??= methods.FirstOrDefault()?.Descriptor.SystemName;
+        ViewBag.Method = method;
+        ViewBag.Component = plugins.Installed<IPaymentMethod>(HttpContext.RequestServices)
+            .FirstOrDefault(p => p.Descriptor.SystemName == method).Plugin?.GetPublicViewComponent();
         ViewBag.Countries = await countryService.GetAllCountriesAsync();
         return View(methods);
     }
