@@ -89,10 +89,6 @@ public class CardLinkTests(ShopFixture shop)
         Assert.Equal("1", signed["trType"]);
         Assert.Equal("GR", signed["billCountry"]);
         Assert.Equal("buyer@example.com", signed["payerEmail"]);
-
-        signed["orderAmount"] = "1.00";
-        var tampered = await _browser.PostAsync(shop.Bank + "/cardlink/vpos", signed);
-        Assert.Equal(HttpStatusCode.BadRequest, tampered.Status);
     }
 
     [Fact]

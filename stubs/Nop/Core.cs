@@ -94,7 +94,6 @@ namespace Nop.Core.Domain.Localization
 {
     public class Language : BaseEntity
     {
-        public string Name { get; set; }
         public string LanguageCulture { get; set; }
         public string UniqueSeoCode { get; set; }
     }
@@ -146,7 +145,6 @@ namespace Nop.Core.Domain.Orders
         public string AuthorizationTransactionId { get; set; }
         public string CustomValuesXml { get; set; }
         public DateTime CreatedOnUtc { get; set; }
-        public DateTime? PaidDateUtc { get; set; }
     }
 
     public class OrderNote : BaseEntity
@@ -159,8 +157,7 @@ namespace Nop.Core.Domain.Orders
 
     public enum ShoppingCartType
     {
-        ShoppingCart = 1,
-        Wishlist = 2
+        ShoppingCart = 1
     }
 
     public class ShoppingCartItem : BaseEntity

@@ -68,8 +68,8 @@ namespace Nop.Services.Localization
     {
         private readonly IList<Language> _languages = new List<Language>
         {
-            new() { Id = 1, Name = "English", LanguageCulture = "en-US", UniqueSeoCode = "en" },
-            new() { Id = 2, Name = "Ελληνικά", LanguageCulture = "el-GR", UniqueSeoCode = "el" }
+            new() { Id = 1, LanguageCulture = "en-US", UniqueSeoCode = "en" },
+            new() { Id = 2, LanguageCulture = "el-GR", UniqueSeoCode = "el" }
         };
 
         public Task<IList<Language>> GetAllLanguagesAsync() => Task.FromResult(_languages);
@@ -235,7 +235,6 @@ namespace Nop.Services.Orders
         public async Task MarkOrderAsPaidAsync(Order order)
         {
             order.PaymentStatus = PaymentStatus.Paid;
-            order.PaidDateUtc = DateTime.UtcNow;
             await orderService.UpdateOrderAsync(order);
             await orderService.InsertOrderNoteAsync(new OrderNote { OrderId = order.Id, Note = "Order has been marked as paid", CreatedOnUtc = DateTime.UtcNow });
         }
