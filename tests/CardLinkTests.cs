@@ -111,26 +111,18 @@ public class CardLinkTests(ShopFixture shop)
     }
 
     [Fact]
-    public async Task ConfirmationWithAChangedDigestVoidsTheOrder()
+    public async Task ConfirmationWithAChangedDigestOrForAnUnknownOrderGoesHomeAndLeavesTheOrder()
     {
         var (bankPage, _) = await PayAtBankAsync();
         var (action, reply) = bankPage.Form();
         reply["digest"] = "changed";
 
-        var page = await _browser.PostAsync(action, reply);
-        Assert.Contains("could not be paid", page.Body);
+        Assert.Equal("/", (await _browser.PostAsync(action, reply)).Location);
         var order = await _browser.GetAsync(shop.Shop + "/checkout/completed/" + reply["orderid"][3..]);
-        Assert.Equal("Voided", order.Text("status"));
-        Assert.Contains("Digest: changed", order.Body);
-    }
+        Assert.Equal("Pending", order.Text("status"));
+        Assert.DoesNotContain("Digest: changed", order.Body);
 
-    [Fact]
-    public async Task ReplyForAnUnknownOrderGoesHome()
-    {
-        var (bankPage, _) = await PayAtBankAsync();
-        var (action, reply) = bankPage.Form();
         reply["orderid"] = "abc999999";
-
         Assert.Equal("/", (await _browser.PostAsync(action, reply)).Location);
     }
 

@@ -107,7 +107,7 @@ namespace Nop.Plugin.Payments.Tests
             Assert.Contains("CANCELED", success.Body);
             Assert.Contains("Customer return without pay CANCELED", (await _browser.GetAsync(shop.Shop + success.OrderLink)).Body);
 
-            Assert.Equal("/checkout/completed", (await _browser.GetAsync(shop.Shop + "/Plugins/PaymentNexi/Success?paymentid=999999")).Location);
+            Assert.Contains("No order ID", (await _browser.GetAsync(shop.Shop + "/Plugins/PaymentNexi/Success?paymentid=999999")).Body);
         }
 
         [Fact]
@@ -142,9 +142,11 @@ namespace Nop.Plugin.Payments.Tests
             Assert.Equal("PartiallyRefunded", partial.Text("status"));
             Assert.Contains("Έγινε επιστροφή χρημάτων 40", partial.Body);
 
-            var refused = await RefundAsync(order, "70");
+            // a second partial refund is a new refund at the gateway
+            Assert.Contains("Έγινε επιστροφή χρημάτων 30", (await RefundAsync(order, "30")).Body);
+            var refused = await RefundAsync(order, "40");
             Assert.Equal("PartiallyRefunded", refused.Text("status"));
-            Assert.Contains("Refund of 7000 cents is not within the 6000 cents left", refused.Body);
+            Assert.Contains("Refund of 4000 cents is not within the 3000 cents left", refused.Body);
         }
 
         [Fact]

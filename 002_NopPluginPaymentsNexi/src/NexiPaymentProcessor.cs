@@ -192,9 +192,9 @@ namespace Nop.Plugin.Payments.Nexi
             else
             {                                
                 if (res.Data.warnings != null && res.Data.warnings.Count > 0)
-                    _httpContextAccessor.HttpContext.Response.Redirect(_webHelper.GetStoreLocation() + "Plugins/PaymentNexi/Error?message=" + res.Data.warnings[0]?.ToString() + " &OrderId=" + order.Id.ToString());
+                    _httpContextAccessor.HttpContext.Response.Redirect(_webHelper.GetStoreLocation() + "Plugins/PaymentNexi/Error?message=" + HttpUtility.UrlEncode(res.Data.warnings[0]?.ToString()) + " &OrderId=" + order.Id.ToString());
                 else
-                    _httpContextAccessor.HttpContext.Response.Redirect(_webHelper.GetStoreLocation() + "Plugins/PaymentNexi/Error?message=" + res.Content + " &OrderId=" + order.Id.ToString());
+                    _httpContextAccessor.HttpContext.Response.Redirect(_webHelper.GetStoreLocation() + "Plugins/PaymentNexi/Error?message=" + HttpUtility.UrlEncode(res.Content) + " &OrderId=" + order.Id.ToString());
                 
             }           
 
@@ -280,7 +280,7 @@ namespace Nop.Plugin.Payments.Nexi
 
             request.AddHeader("content-type", "application/json");
             request.AddHeader("Correlation-Id", correlationid);
-            request.AddHeader("Idempotency-Key", refundPaymentRequest.Order.OrderGuid.ToString());
+            request.AddHeader("Idempotency-Key", Guid.NewGuid().ToString());
             request.AddHeader("X-API-KEY", _NexiPaymentSettings.ApiKey);
 
             Refund refoundData = new Refund

@@ -2,7 +2,8 @@
 //  - CardLink: the bank's payment page (POST /cardlink/vpos), which checks the request digest and
 //    posts a signed reply to the shop's confirmUrl (Pay) or cancelUrl (Cancel);
 //  - Nexi: the gateway's REST API under /nexi (orders/hpp, orders/{orderId},
-//    operations/{id}/refunds) and its hosted page (/nexi/hpp).
+//    operations/{id}/refunds, where a repeated Idempotency-Key gets the first answer again) and its
+//    hosted page (/nexi/hpp).
 // Its merchant values are its own settings (appsettings.json).
 using System.Collections.Concurrent;
 using System.Net;
@@ -16,6 +17,7 @@ var cardLink = app.Configuration.GetSection("CardLink");
 var nexiApiKey = app.Configuration["Nexi:ApiKey"];
 var nexiPayments = new ConcurrentDictionary<long, NexiPayment>();
 var nexiOperations = new ConcurrentQueue<NexiOperation>();
+var nexiRefunds = new ConcurrentDictionary<string, IResult>();
 long lastId = 0;
 
 string Digest(string text) => Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(text)));
@@ -103,6 +105,9 @@ app.MapPost("/nexi/operations/{id}/refunds", async (HttpRequest request, string 
 {
     if (!KeyMatches(request))
         return Refused();
+    var idempotencyKey = request.Headers["Idempotency-Key"].ToString();
+    if (nexiRefunds.TryGetValue(idempotencyKey, out var earlier))
+        return earlier;
     var captured = nexiOperations.FirstOrDefault(o => o.OperationId == id && o.OperationType == "CAPTURE" && o.OperationResult == "EXECUTED");
     if (captured == null)
         return Results.Json(new { errors = new[] { new { code = "GW0404", description = $"Operation {id} not found" } } }, statusCode: 404);
@@ -112,7 +117,7 @@ app.MapPost("/nexi/operations/{id}/refunds", async (HttpRequest request, string 
         return Results.Json(new { errors = new[] { new { code = "GW0422", description = $"Refund of {amount} cents is not within the {left} cents left" } } }, statusCode: 422);
     var refund = new NexiOperation(Interlocked.Increment(ref lastId).ToString(), "REFUND", "EXECUTED", captured.OrderId, amount, captured.OperationCurrency, id);
     nexiOperations.Enqueue(refund);
-    return Results.Json(new { operationId = refund.OperationId, operationTime = DateTime.UtcNow.ToString("s") });
+    return nexiRefunds[idempotencyKey] = Results.Json(new { operationId = refund.OperationId, operationTime = DateTime.UtcNow.ToString("s") });
 });
 
 app.Run();

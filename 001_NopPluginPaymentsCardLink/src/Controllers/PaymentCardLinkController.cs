@@ -159,7 +159,7 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
         }
 
         [HttpPost]
-        public IActionResult NComplete(CardLinkModel c)
+        public async Task<IActionResult> NComplete(CardLinkModel c)
         {
             String mStr = "2" + c.mid + c.orderid + c.status + c.orderAmount +
                           c.currency + c.paymentTotal + c.message + c.riskScore +
@@ -167,7 +167,7 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
 
             string mdig = HashCode(mStr);
 
-            var order = _orderService.GetOrderByIdAsync(Int32.Parse(c.orderid.Remove(0, 3))).Result;
+            var order = await _orderService.GetOrderByIdAsync(Int32.Parse(c.orderid.Remove(0, 3)));
             if (order != null && !string.IsNullOrEmpty(mdig) && c.digest != null && mdig == c.digest.Trim())
             {
                 order.PaymentStatus = PaymentStatus.Voided;
@@ -181,14 +181,14 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
                 O.CreatedOnUtc = DateTime.UtcNow;
                 O.Note = txt.ToString();
                 O.OrderId = order.Id;
-                _orderService.InsertOrderNoteAsync(O);
+                await _orderService.InsertOrderNoteAsync(O);
 
 
-                _orderService.UpdateOrderAsync(order);
+                await _orderService.UpdateOrderAsync(order);
 
                 ConfirmModel g = new ConfirmModel();
                 g.OrderId = order.Id;
-                _orderService.UpdateOrderAsync(order);
+                await _orderService.UpdateOrderAsync(order);
 
                 return View("~/Plugins/Payments.CardLink/Views/PaymentCardLink/NComplete.cshtml", g);
             }
@@ -198,7 +198,7 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
 
 
         [HttpPost]
-        public IActionResult Confirmation(CardLinkModel c)
+        public async Task<IActionResult> Confirmation(CardLinkModel c)
         {
             
             String mStr = "2" + c.mid + c.orderid + c.status + c.orderAmount +
@@ -207,10 +207,10 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
 
             string mdig = HashCode(mStr);
 
-            var order = _orderService.GetOrderByIdAsync(Int32.Parse(c.orderid.Remove(0, 3))).Result;
-            if (order != null && mdig == c.digest.Trim())
+            var order = await _orderService.GetOrderByIdAsync(Int32.Parse(c.orderid.Remove(0, 3)));
+            if (order != null && mdig == c.digest?.Trim())
             {
-                _orderProcessingService.MarkOrderAsPaidAsync(order);
+                await _orderProcessingService.MarkOrderAsPaidAsync(order);
 
                 OrderNote O = new OrderNote();
                 StringBuilder txt = new StringBuilder();
@@ -220,7 +220,7 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
                 O.CreatedOnUtc = DateTime.UtcNow;
                 O.Note = txt.ToString();
                 O.OrderId = order.Id;
-                _orderService.InsertOrderNoteAsync(O);
+                await _orderService.InsertOrderNoteAsync(O);
 
 
 
@@ -231,14 +231,14 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
                 O1.CreatedOnUtc = DateTime.UtcNow;
                 O1.Note = O1.Note + "Bank Digest:" + c.digest;
                 O1.OrderId = order.Id;
-                _orderService.InsertOrderNoteAsync(O1);
-                _orderService.UpdateOrderAsync(order);
+                await _orderService.InsertOrderNoteAsync(O1);
+                await _orderService.UpdateOrderAsync(order);
 
                 return RedirectToRoute("CheckoutCompleted", new { orderId = order.Id });
             }
             else
             {
-                if (order == null)
+                if (order == null || mdig != c.digest?.Trim())
                     return RedirectToAction("Index", "Home", new { area = "" });
 
                 order.PaymentStatus = PaymentStatus.Voided;
@@ -253,12 +253,12 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
                 O.Note = txt.ToString();
                 O.Note = O.Note + "Digest: " + c.digest;
                 O.OrderId = order.Id;
-                _orderService.InsertOrderNoteAsync(O);
-                _orderService.UpdateOrderAsync(order);
+                await _orderService.InsertOrderNoteAsync(O);
+                await _orderService.UpdateOrderAsync(order);
 
                 ConfirmModel g = new ConfirmModel();
                 g.OrderId = order.Id;
-                _orderService.UpdateOrderAsync(order);
+                await _orderService.UpdateOrderAsync(order);
                 return View("~/Plugins/Payments.CardLink/Views/PaymentCardLink/NComplete.cshtml", g);
             }
         }

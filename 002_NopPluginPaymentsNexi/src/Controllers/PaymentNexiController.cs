@@ -108,19 +108,19 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
 
             return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/Configure.cshtml", model);
         }
-        public IActionResult Success(long paymentid)
+        public async Task<IActionResult> Success(long paymentid)
         {
             var id = 0;
             string BaseURL = _NexiPaymentSettings.BaseURL;
             string ApiKey = _NexiPaymentSettings.ApiKey;
             var t = _orderNoteRepository.Table.Where(notes => notes.Note == $"Nexi paymentid={paymentid}").Select(notes => notes.OrderId);
-            if (t == null)
+            if (!t.Any())
             {
                 _logger.InsertLog(LogLevel.Warning, "Nexi return without orderid", "");
                 return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { ErrorMsg = "No order ID" });
             }
             id = t.FirstOrDefault();
-            var myOrder = _orderService.GetOrderByIdAsync(id).Result;
+            var myOrder = await _orderService.GetOrderByIdAsync(id);
             if (myOrder != null)
             {
                 RestClient client = new RestClient(BaseURL + $"/orders/{id}");
@@ -135,7 +135,7 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
                     var Op = response.Data.Operations.FirstOrDefault(c => c.OperationId == paymentid.ToString());
                     if (Op != null  && Op.OperationResult == "EXECUTED")
                     {
-                        Task.Run(async () =>
+                        await Task.Run(async () =>
                         {
                             await _orderProcessingService.MarkOrderAsPaidAsync(myOrder);
                             myOrder.AuthorizationTransactionId = paymentid.ToString();
@@ -149,7 +149,7 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
                     {
                         var orderNotes = new OrderNote() { CreatedOnUtc = DateTime.UtcNow, OrderId = myOrder.Id, DisplayToCustomer = false,
                             Note= "Customer return without pay "+ Op?.OperationResult };
-                        Task.Run(async () =>
+                        await Task.Run(async () =>
                         {
                             await _orderService.InsertOrderNoteAsync(orderNotes);
                         });
@@ -160,24 +160,24 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
                 }
 
             }
-            return RedirectToRoute("CheckoutCompleted");
+            return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { OrderId = id });
 
         }
 
         [HttpPost]
-        public IActionResult NComplete(long paymentid)
+        public async Task<IActionResult> NComplete(long paymentid)
         {
             var id = 0;
             string BaseURL = _NexiPaymentSettings.BaseURL;
             string ApiKey = _NexiPaymentSettings.ApiKey;
             var t=_orderNoteRepository.Table.Where(notes => notes.Note == $"Nexi paymentid={paymentid}").Select(notes => notes.OrderId);
-            if (t == null)
+            if (!t.Any())
             {
                 _logger.InsertLog(LogLevel.Warning, "Nexi return without orderid", "");
                 return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { ErrorMsg = "No order ID" });
             }
             id = t.FirstOrDefault();
-            var myOrder = _orderService.GetOrderByIdAsync(id).Result;
+            var myOrder = await _orderService.GetOrderByIdAsync(id);
             if (myOrder != null)
             {
                 RestClient client = new RestClient(BaseURL + $"/orders/{id}");
@@ -192,7 +192,7 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
                     var Op = response.Data.Operations.FirstOrDefault(c => c.OperationId == paymentid.ToString());
                     if (Op != null  && Op.OperationResult == "EXECUTED")
                     {
-                        Task.Run(async () =>
+                        await Task.Run(async () =>
                         {
                             await _orderProcessingService.MarkOrderAsPaidAsync(myOrder);
                             myOrder.AuthorizationTransactionId = paymentid.ToString();
@@ -206,23 +206,23 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
                 }
 
             }
-            return RedirectToRoute("CheckoutCompleted");
+            return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { OrderId = id });
 
         }
 
-        public IActionResult CancelOrder(long paymentid)
+        public async Task<IActionResult> CancelOrder(long paymentid)
         {
             var id = 0;
             string BaseURL = _NexiPaymentSettings.BaseURL;
             string ApiKey = _NexiPaymentSettings.ApiKey;
             var t = _orderNoteRepository.Table.Where(notes => notes.Note == $"Nexi paymentid={paymentid}").Select(notes => notes.OrderId);
-            if (t == null)
+            if (!t.Any())
             {
                 _logger.InsertLog(LogLevel.Warning, "Nexi return without orderid", "");
                 return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { ErrorMsg = "No order ID" });
             }
             id = t.FirstOrDefault();
-            var myOrder = _orderService.GetOrderByIdAsync(id).Result;
+            var myOrder = await _orderService.GetOrderByIdAsync(id);
             if (myOrder != null)
             {
                 RestClient client = new RestClient(BaseURL + $"/orders/{id}");
@@ -244,7 +244,7 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
                             DisplayToCustomer = false,
                             Note = "Customer return without pay"
                         };
-                        Task.Run(async () =>
+                        await Task.Run(async () =>
                         {
                             await _orderService.InsertOrderNoteAsync(orderNotes);
                         });
@@ -256,7 +256,7 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
                 }
 
             }
-            return RedirectToRoute("CheckoutCompleted");
+            return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { OrderId = id });
 
         }
 
