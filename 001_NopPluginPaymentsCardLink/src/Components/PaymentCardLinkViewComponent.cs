@@ -59,20 +59,20 @@ namespace Nop.Plugin.Payments.CardLink.Components
 
             if (!string.IsNullOrWhiteSpace(_CardLinkPaymentSettings.InstallmentsSteps))
             {
-                installments = GetMaximunInstallments(_CardLinkPaymentSettings.InstallmentsSteps, orderTotal);
+                installments = GetMaximumInstallments(_CardLinkPaymentSettings.InstallmentsSteps, orderTotal);
             }
 
             if (installments > 0) { 
 
-                string oneYime = await _localizationService.GetResourceAsync("Plugins.Payments.CardLink.Info.OneTime");
+                string oneTime = await _localizationService.GetResourceAsync("Plugins.Payments.CardLink.Info.OneTime");
                 string notInstallments = await _localizationService.GetResourceAsync("Plugins.Payments.CardLink.Info.WithNoInstallments");
                 string interest = await _localizationService.GetResourceAsync("Plugins.Payments.CardLink.Info.Interest");
-                string ifree = await _localizationService.GetResourceAsync("Plugins.Payments.CardLink.Info.InterestFree");
+                string interestFree = await _localizationService.GetResourceAsync("Plugins.Payments.CardLink.Info.InterestFree");
 
 
-                model.Installments.Add(new SelectListItem { Text = oneYime, Value = notInstallments });
+                model.Installments.Add(new SelectListItem { Text = oneTime, Value = notInstallments });
 
-                var installmentType = ((_CardLinkPaymentSettings.InterestRate > 0) && (_CardLinkPaymentSettings.FreeInstallmentsAfter > orderTotal) || (_CardLinkPaymentSettings.FreeInstallmentsAfter == 0) && (_CardLinkPaymentSettings.InterestRate > 0)) ? interest : ifree;
+                var installmentType = ((_CardLinkPaymentSettings.InterestRate > 0) && (_CardLinkPaymentSettings.FreeInstallmentsAfter > orderTotal) || (_CardLinkPaymentSettings.FreeInstallmentsAfter == 0) && (_CardLinkPaymentSettings.InterestRate > 0)) ? interest : interestFree;
       
                 model.installmentTitle = string.Format(await _localizationService.GetResourceAsync("Plugins.Payments.CardLink.Info.InterestInfo"), installmentType);
 
@@ -90,9 +90,9 @@ namespace Nop.Plugin.Payments.CardLink.Components
         }
 
 
-        private int GetMaximunInstallments(string formula, decimal? cart)
+        private int GetMaximumInstallments(string formula, decimal? cartTotal)
         {
-            if (!cart.HasValue)
+            if (!cartTotal.HasValue)
                 return 0;
             
             var dirStep = new Dictionary<decimal,int>();
@@ -112,7 +112,7 @@ namespace Nop.Plugin.Payments.CardLink.Components
                     dirStep.Add(cost, dosis);
 	            }
 
-                return dirStep.FirstOrDefault(c => c.Key > cart).Value;
+                return dirStep.FirstOrDefault(c => c.Key > cartTotal).Value;
                 
             }
             catch(Exception ex)

@@ -24,7 +24,7 @@ namespace Nop.Plugin.Payments.CardLink.Components
             formula = _settingService.LoadSettingAsync<CardLinkPaymentSettings>().Result.InstallmentsSteps;
         }
 
-        private int GetMaximunInstallments(string formula, decimal? productPrice)
+        private int GetMaximumInstallments(string formula, decimal? productPrice)
         {
             if (!productPrice.HasValue)
                 return 0;
@@ -60,8 +60,6 @@ namespace Nop.Plugin.Payments.CardLink.Components
 
         public async Task<IViewComponentResult> InvokeAsync(string widgetZone, object additionalData)
         {
-            var routeData = Url.ActionContext.RouteData;
-
             try
             {
                 var pdm = additionalData as ProductDetailsModel;
@@ -77,7 +75,7 @@ namespace Nop.Plugin.Payments.CardLink.Components
                     pdm.CustomProperties.TryGetValue("NcMaxInstallments", out var customMaxInstallments);
                     if (customMaxInstallments == null)
                     {
-                        dosis = GetMaximunInstallments(formula, pdm.ProductPrice.PriceValue);
+                        dosis = GetMaximumInstallments(formula, pdm.ProductPrice.PriceValue);
                     }
                     else
                     {
@@ -90,7 +88,7 @@ namespace Nop.Plugin.Payments.CardLink.Components
                     pom.CustomProperties.TryGetValue("NcMaxInstallments", out var customMaxInstallments);
                     if (customMaxInstallments == null)
                     {
-                        dosis = GetMaximunInstallments(formula, pom.ProductPrice.PriceValue);
+                        dosis = GetMaximumInstallments(formula, pom.ProductPrice.PriceValue);
                     }
                     else
                     {

@@ -40,7 +40,7 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
         private readonly IOrderTotalCalculationService _orderTotalCalculationService;
         private readonly IWorkContext _workContext;
         private readonly INotificationService _notificationService;
-        private string sharedSecret = null;
+        private string confirmationPwd;
         private LicType _LicenceType;
 
         private readonly string ModuleSku = "NC-SW-009";
@@ -72,7 +72,7 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
             this._workContext = workContext;
             this._paymentSettings = paymentSettings;
             this._orderTotalCalculationService = orderTotalCalculationService;
-            sharedSecret = _CardLinkPaymentSettings.ConfirmationPwd;
+            confirmationPwd = _CardLinkPaymentSettings.ConfirmationPwd;
             _LicenceType = MyCrypto.Check(_webHelper.GetStoreLocation(), ModuleSku, Ver, this._CardLinkPaymentSettings.ActivationCode);
             _notificationService = notificationService;
         }
@@ -95,7 +95,7 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
                 ConfirmationPwd = _CardLinkPaymentSettings.ConfirmationPwd,
                 TransactModeValues = await _CardLinkPaymentSettings.TransactMode.ToSelectListAsync(),
                 PaymentTypeValues = await _CardLinkPaymentSettings.PaymentType.ToSelectListAsync(),
-                AuthedicationOK = _CardLinkPaymentSettings.ActivationCode,
+                AuthenticationOK = _CardLinkPaymentSettings.ActivationCode,
                 ActivationCode = _CardLinkPaymentSettings.ActivationCode,
                 SharedSecret = _CardLinkPaymentSettings.SharedSecret,
                 InterestRate = _CardLinkPaymentSettings.InterestRate,
@@ -159,38 +159,38 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
         }
 
         [HttpPost]
-        public async Task<IActionResult> NComplete(CardLinkModel c)
+        public async Task<IActionResult> NComplete(CardLinkModel reply)
         {
-            String mStr = "2" + c.mid + c.orderid + c.status + c.orderAmount +
-                          c.currency + c.paymentTotal + c.message + c.riskScore +
-                          c.payMethod + c.txId + c.paymentRef + sharedSecret;
+            String digestText = "2" + reply.mid + reply.orderid + reply.status + reply.orderAmount +
+                                reply.currency + reply.paymentTotal + reply.message + reply.riskScore +
+                                reply.payMethod + reply.txId + reply.paymentRef + confirmationPwd;
 
-            string mdig = HashCode(mStr);
+            string expectedDigest = HashCode(digestText);
 
-            var order = await _orderService.GetOrderByIdAsync(Int32.Parse(c.orderid.Remove(0, 3)));
-            if (order != null && !string.IsNullOrEmpty(mdig) && c.digest != null && mdig == c.digest.Trim())
+            var order = await _orderService.GetOrderByIdAsync(Int32.Parse(reply.orderid.Remove(0, 3)));
+            if (order != null && !string.IsNullOrEmpty(expectedDigest) && reply.digest != null && expectedDigest == reply.digest.Trim())
             {
                 order.PaymentStatus = PaymentStatus.Voided;
 
-                OrderNote O = new OrderNote();
+                OrderNote orderNote = new OrderNote();
                 StringBuilder txt = new StringBuilder();
                 txt.Append("Η τράπεζα δεν μπόρεσε να ολοκλήρωσει την συναλλαγή.Παρακαλώ προσπαθήστε ξανά!");
-                txt.AppendFormat(",Bank Message : {0}", c.message);
+                txt.AppendFormat(",Bank Message : {0}", reply.message);
 
-                O.DisplayToCustomer = true;
-                O.CreatedOnUtc = DateTime.UtcNow;
-                O.Note = txt.ToString();
-                O.OrderId = order.Id;
-                await _orderService.InsertOrderNoteAsync(O);
+                orderNote.DisplayToCustomer = true;
+                orderNote.CreatedOnUtc = DateTime.UtcNow;
+                orderNote.Note = txt.ToString();
+                orderNote.OrderId = order.Id;
+                await _orderService.InsertOrderNoteAsync(orderNote);
 
 
                 await _orderService.UpdateOrderAsync(order);
 
-                ConfirmModel g = new ConfirmModel();
-                g.OrderId = order.Id;
+                ConfirmModel model = new ConfirmModel();
+                model.OrderId = order.Id;
                 await _orderService.UpdateOrderAsync(order);
 
-                return View("~/Plugins/Payments.CardLink/Views/PaymentCardLink/NComplete.cshtml", g);
+                return View("~/Plugins/Payments.CardLink/Views/PaymentCardLink/NComplete.cshtml", model);
             }
             return RedirectToAction("Index", "Home", new { area = "" });
         }
@@ -198,68 +198,68 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
 
 
         [HttpPost]
-        public async Task<IActionResult> Confirmation(CardLinkModel c)
+        public async Task<IActionResult> Confirmation(CardLinkModel reply)
         {
             
-            String mStr = "2" + c.mid + c.orderid + c.status + c.orderAmount +
-                          c.currency + c.paymentTotal + c.message + c.riskScore +
-                          c.payMethod + c.txId + c.paymentRef + sharedSecret;
+            String digestText = "2" + reply.mid + reply.orderid + reply.status + reply.orderAmount +
+                                reply.currency + reply.paymentTotal + reply.message + reply.riskScore +
+                                reply.payMethod + reply.txId + reply.paymentRef + confirmationPwd;
 
-            string mdig = HashCode(mStr);
+            string expectedDigest = HashCode(digestText);
 
-            var order = await _orderService.GetOrderByIdAsync(Int32.Parse(c.orderid.Remove(0, 3)));
-            if (order != null && mdig == c.digest?.Trim())
+            var order = await _orderService.GetOrderByIdAsync(Int32.Parse(reply.orderid.Remove(0, 3)));
+            if (order != null && expectedDigest == reply.digest?.Trim())
             {
                 await _orderProcessingService.MarkOrderAsPaidAsync(order);
 
-                OrderNote O = new OrderNote();
+                OrderNote orderNote = new OrderNote();
                 StringBuilder txt = new StringBuilder();
-                txt.Append("Η τράπεζα ολοκλήρωσε την συναλλαγή με paymentRef " + c.paymentRef);
+                txt.Append("Η τράπεζα ολοκλήρωσε την συναλλαγή με paymentRef " + reply.paymentRef);
 
-                O.DisplayToCustomer = true;
-                O.CreatedOnUtc = DateTime.UtcNow;
-                O.Note = txt.ToString();
-                O.OrderId = order.Id;
-                await _orderService.InsertOrderNoteAsync(O);
-
-
+                orderNote.DisplayToCustomer = true;
+                orderNote.CreatedOnUtc = DateTime.UtcNow;
+                orderNote.Note = txt.ToString();
+                orderNote.OrderId = order.Id;
+                await _orderService.InsertOrderNoteAsync(orderNote);
 
 
-                OrderNote O1 = new OrderNote();
 
-                O1.DisplayToCustomer = false;
-                O1.CreatedOnUtc = DateTime.UtcNow;
-                O1.Note = O1.Note + "Bank Digest:" + c.digest;
-                O1.OrderId = order.Id;
-                await _orderService.InsertOrderNoteAsync(O1);
+
+                OrderNote digestNote = new OrderNote();
+
+                digestNote.DisplayToCustomer = false;
+                digestNote.CreatedOnUtc = DateTime.UtcNow;
+                digestNote.Note = digestNote.Note + "Bank Digest:" + reply.digest;
+                digestNote.OrderId = order.Id;
+                await _orderService.InsertOrderNoteAsync(digestNote);
                 await _orderService.UpdateOrderAsync(order);
 
                 return RedirectToRoute("CheckoutCompleted", new { orderId = order.Id });
             }
             else
             {
-                if (order == null || mdig != c.digest?.Trim())
+                if (order == null || expectedDigest != reply.digest?.Trim())
                     return RedirectToAction("Index", "Home", new { area = "" });
 
                 order.PaymentStatus = PaymentStatus.Voided;
-                OrderNote O = new OrderNote();
+                OrderNote orderNote = new OrderNote();
                 StringBuilder txt = new StringBuilder();
                 txt.Append("Η τράπεζα δεν ολοκλήρωσε την συναλλαγή με TransactID :");
-                txt.Append(c.paymentRef);
-                txt.AppendFormat(",Bank Message : {0}", c.message);
+                txt.Append(reply.paymentRef);
+                txt.AppendFormat(",Bank Message : {0}", reply.message);
 
-                O.DisplayToCustomer = true;
-                O.CreatedOnUtc = DateTime.UtcNow;
-                O.Note = txt.ToString();
-                O.Note = O.Note + "Digest: " + c.digest;
-                O.OrderId = order.Id;
-                await _orderService.InsertOrderNoteAsync(O);
+                orderNote.DisplayToCustomer = true;
+                orderNote.CreatedOnUtc = DateTime.UtcNow;
+                orderNote.Note = txt.ToString();
+                orderNote.Note = orderNote.Note + "Digest: " + reply.digest;
+                orderNote.OrderId = order.Id;
+                await _orderService.InsertOrderNoteAsync(orderNote);
                 await _orderService.UpdateOrderAsync(order);
 
-                ConfirmModel g = new ConfirmModel();
-                g.OrderId = order.Id;
+                ConfirmModel model = new ConfirmModel();
+                model.OrderId = order.Id;
                 await _orderService.UpdateOrderAsync(order);
-                return View("~/Plugins/Payments.CardLink/Views/PaymentCardLink/NComplete.cshtml", g);
+                return View("~/Plugins/Payments.CardLink/Views/PaymentCardLink/NComplete.cshtml", model);
             }
         }
 
@@ -312,19 +312,15 @@ namespace Nop.Plugin.Payments.CardLink.Controllers
 
             try
             {
-                SHA256 sha1 = SHA256.Create();
+                SHA256 sha256 = SHA256.Create();
                 var encoding = new System.Text.UTF8Encoding();
 
-                byte[] hashValue;
                 byte[] message = encoding.GetBytes(str);
 
-                hashValue = sha1.ComputeHash(message);
-
-                strReturn = Convert.ToBase64String(sha1.Hash);
+                strReturn = Convert.ToBase64String(sha256.ComputeHash(message));
             }
-            catch (Exception webException)
+            catch (Exception)
             {
-                string webExceptionMessage = "Error in HashCode : " + webException.Message;
             }
             return strReturn;
 

@@ -3,12 +3,12 @@ using Nop.Web.Framework.Models;
 namespace Nop.Plugin.Payments.CardLink.Models;
 
 /// <summary>
-/// Represents Installmnts Information model
+/// Represents installments information model
 /// </summary>
 public record InstallmentModel : BaseNopModel
 {
     /// <summary>
-    /// The number of instalments the customer chose.
+    /// The most instalments offered for the product's price.
     /// </summary>
     public int Installments { get; set; }
 }
