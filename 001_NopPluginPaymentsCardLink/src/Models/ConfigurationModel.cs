@@ -73,7 +73,7 @@ public record ConfigurationModel : BaseNopModel
     /// This value has no display resource, so it is filled in by the code and not typed in by the
     /// admin.
     /// </summary>
-    public string AuthedicationOK { get; set; }
+    public string AuthenticationOK { get; set; }
     /// <summary>
     /// The instalment choices entered by the admin are kept as one string.
     /// </summary>

@@ -76,7 +76,7 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
             model.AdditionalFee = _NexiPaymentSettings.AdditionalFee;
             model.ApiKey = _NexiPaymentSettings.ApiKey;
             model.TransactModeValues = await _NexiPaymentSettings.CaptureType.ToSelectListAsync();
-            model.AuthedicationOK = _NexiPaymentSettings.ActivationCode;
+            model.AuthenticationOK = _NexiPaymentSettings.ActivationCode;
             model.ActivationCode = _NexiPaymentSettings.ActivationCode;
             if (!string.IsNullOrEmpty(_NexiPaymentSettings.BaseURL))
             {

@@ -28,7 +28,7 @@ public record ConfigurationModel : BaseNopModel
     public string? ActivationCode { get; set; }
 
     /// <summary>
-    /// AuthedicationOK holds the sign-in status as a nullable string, not a bool.
+    /// AuthenticationOK holds the saved activation code as a nullable string, not a bool.
     /// </summary>
-    public string? AuthedicationOK { get; set; }
+    public string? AuthenticationOK { get; set; }
 }
