@@ -39,8 +39,8 @@ namespace Nop.Plugin.Payments.Nexi
 
         public static int _retries = 0;
         LicType _LicenceType;
-        public RestClient _rc;
-        public RestRequest _rr;
+        public RestClient _restClient;
+        public RestRequest _restRequest;
 
         #endregion
 
@@ -104,15 +104,13 @@ namespace Nop.Plugin.Payments.Nexi
             string hash = "";
             try
             {
-                var shaM = SHA1.Create();
+                var sha1 = SHA1.Create();
                 UTF8Encoding encoder = new UTF8Encoding();
                 Byte[] bytes = encoder.GetBytes(str);
-                shaM.ComputeHash(bytes);
-                hash = Convert.ToBase64String(shaM.Hash);
+                hash = Convert.ToBase64String(sha1.ComputeHash(bytes));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string err = "Error in HashCode : " + ex.Message;
             }
             return hash;
         }
@@ -159,13 +157,13 @@ namespace Nop.Plugin.Payments.Nexi
             orderClass.paymentSession.resultUrl = _webHelper.GetStoreLocation() + "Plugins/PaymentNexi/Success";
             orderClass.paymentSession.cancelUrl = _webHelper.GetStoreLocation() + "Plugins/PaymentNexi/CancelOrder";
 
-            _rc = new RestClient(_NexiPaymentSettings.BaseURL);
-            _rr = new RestRequest("orders/hpp", Method.POST);
-            _rr.AddHeader("Content-Type", "application/json");
-            _rr.AddHeader("X-API-KEY", xapikey);
-            _rr.AddHeader("Correlation-Id", correlationid);
-            _rr.AddJsonBody(orderClass);
-            var res = _rc.Execute<OrderResult>(_rr);
+            _restClient = new RestClient(_NexiPaymentSettings.BaseURL);
+            _restRequest = new RestRequest("orders/hpp", Method.POST);
+            _restRequest.AddHeader("Content-Type", "application/json");
+            _restRequest.AddHeader("X-API-KEY", xapikey);
+            _restRequest.AddHeader("Correlation-Id", correlationid);
+            _restRequest.AddJsonBody(orderClass);
+            var res = _restClient.Execute<OrderResult>(_restRequest);
 
             if (res.Data == null)
             {
@@ -283,13 +281,13 @@ namespace Nop.Plugin.Payments.Nexi
             request.AddHeader("Idempotency-Key", Guid.NewGuid().ToString());
             request.AddHeader("X-API-KEY", _NexiPaymentSettings.ApiKey);
 
-            Refund refoundData = new Refund
+            Refund refundData = new Refund
             {
                 amount = ((long)(refundValue * 100)).ToString(),
                 currency = "EUR",
                 description = $"Refund for order {refundPaymentRequest.Order.Id}"
             };
-            request.AddJsonBody(refoundData);
+            request.AddJsonBody(refundData);
             IRestResponse response = client.Execute(request);
 
             if (response.IsSuccessful)

@@ -111,51 +111,49 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
         public async Task<IActionResult> Success(long paymentid)
         {
             var id = 0;
-            string BaseURL = _NexiPaymentSettings.BaseURL;
-            string ApiKey = _NexiPaymentSettings.ApiKey;
-            var t = _orderNoteRepository.Table.Where(notes => notes.Note == $"Nexi paymentid={paymentid}").Select(notes => notes.OrderId);
-            if (!t.Any())
+            var orderIds = _orderNoteRepository.Table.Where(notes => notes.Note == $"Nexi paymentid={paymentid}").Select(notes => notes.OrderId);
+            if (!orderIds.Any())
             {
                 _logger.InsertLog(LogLevel.Warning, "Nexi return without orderid", "");
                 return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { ErrorMsg = "No order ID" });
             }
-            id = t.FirstOrDefault();
-            var myOrder = await _orderService.GetOrderByIdAsync(id);
-            if (myOrder != null)
+            id = orderIds.FirstOrDefault();
+            var order = await _orderService.GetOrderByIdAsync(id);
+            if (order != null)
             {
-                RestClient client = new RestClient(BaseURL + $"/orders/{id}");
+                RestClient client = new RestClient(_NexiPaymentSettings.BaseURL + $"/orders/{id}");
                 var request = new RestRequest(Method.GET);
 
 
-                request.AddHeader("Correlation-Id", myOrder.OrderGuid.ToString());
-                request.AddHeader("X-API-KEY", ApiKey);
+                request.AddHeader("Correlation-Id", order.OrderGuid.ToString());
+                request.AddHeader("X-API-KEY", _NexiPaymentSettings.ApiKey);
                 IRestResponse<PaymentResult> response = client.Execute<PaymentResult>(request);
                 if (response.IsSuccessful)
                 {
-                    var Op = response.Data.Operations.FirstOrDefault(c => c.OperationId == paymentid.ToString());
-                    if (Op != null  && Op.OperationResult == "EXECUTED")
+                    var operation = response.Data.Operations.FirstOrDefault(c => c.OperationId == paymentid.ToString());
+                    if (operation != null  && operation.OperationResult == "EXECUTED")
                     {
                         await Task.Run(async () =>
                         {
-                            await _orderProcessingService.MarkOrderAsPaidAsync(myOrder);
-                            myOrder.AuthorizationTransactionId = paymentid.ToString();
-                            await _orderService.UpdateOrderAsync(myOrder);
+                            await _orderProcessingService.MarkOrderAsPaidAsync(order);
+                            order.AuthorizationTransactionId = paymentid.ToString();
+                            await _orderService.UpdateOrderAsync(order);
                         });
-                        return RedirectToRoute("CheckoutCompleted", new { orderId = myOrder.Id });
+                        return RedirectToRoute("CheckoutCompleted", new { orderId = order.Id });
                        
 
                     }
                     else
                     {
-                        var orderNotes = new OrderNote() { CreatedOnUtc = DateTime.UtcNow, OrderId = myOrder.Id, DisplayToCustomer = false,
-                            Note= "Customer return without pay "+ Op?.OperationResult };
+                        var orderNote = new OrderNote() { CreatedOnUtc = DateTime.UtcNow, OrderId = order.Id, DisplayToCustomer = false,
+                            Note= "Customer return without pay "+ operation?.OperationResult };
                         await Task.Run(async () =>
                         {
-                            await _orderService.InsertOrderNoteAsync(orderNotes);
+                            await _orderService.InsertOrderNoteAsync(orderNote);
                         });
 
                     }
-                    return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { OrderId = (int)id , ErrorMsg=Op?.OperationResult});
+                    return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { OrderId = id , ErrorMsg=operation?.OperationResult});
 
                 }
 
@@ -168,41 +166,39 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
         public async Task<IActionResult> NComplete(long paymentid)
         {
             var id = 0;
-            string BaseURL = _NexiPaymentSettings.BaseURL;
-            string ApiKey = _NexiPaymentSettings.ApiKey;
-            var t=_orderNoteRepository.Table.Where(notes => notes.Note == $"Nexi paymentid={paymentid}").Select(notes => notes.OrderId);
-            if (!t.Any())
+            var orderIds=_orderNoteRepository.Table.Where(notes => notes.Note == $"Nexi paymentid={paymentid}").Select(notes => notes.OrderId);
+            if (!orderIds.Any())
             {
                 _logger.InsertLog(LogLevel.Warning, "Nexi return without orderid", "");
                 return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { ErrorMsg = "No order ID" });
             }
-            id = t.FirstOrDefault();
-            var myOrder = await _orderService.GetOrderByIdAsync(id);
-            if (myOrder != null)
+            id = orderIds.FirstOrDefault();
+            var order = await _orderService.GetOrderByIdAsync(id);
+            if (order != null)
             {
-                RestClient client = new RestClient(BaseURL + $"/orders/{id}");
+                RestClient client = new RestClient(_NexiPaymentSettings.BaseURL + $"/orders/{id}");
                 var request = new RestRequest(Method.GET);
 
 
-                request.AddHeader("Correlation-Id", myOrder.OrderGuid.ToString());
-                request.AddHeader("X-API-KEY", ApiKey);
+                request.AddHeader("Correlation-Id", order.OrderGuid.ToString());
+                request.AddHeader("X-API-KEY", _NexiPaymentSettings.ApiKey);
                 IRestResponse<PaymentResult> response = client.Execute<PaymentResult>(request);
                 if (response.IsSuccessful)
                 {
-                    var Op = response.Data.Operations.FirstOrDefault(c => c.OperationId == paymentid.ToString());
-                    if (Op != null  && Op.OperationResult == "EXECUTED")
+                    var operation = response.Data.Operations.FirstOrDefault(c => c.OperationId == paymentid.ToString());
+                    if (operation != null  && operation.OperationResult == "EXECUTED")
                     {
                         await Task.Run(async () =>
                         {
-                            await _orderProcessingService.MarkOrderAsPaidAsync(myOrder);
-                            myOrder.AuthorizationTransactionId = paymentid.ToString();
-                            await _orderService.UpdateOrderAsync(myOrder);
+                            await _orderProcessingService.MarkOrderAsPaidAsync(order);
+                            order.AuthorizationTransactionId = paymentid.ToString();
+                            await _orderService.UpdateOrderAsync(order);
                         });
-                        return RedirectToRoute("CheckoutCompleted", new { orderId = myOrder.Id });
+                        return RedirectToRoute("CheckoutCompleted", new { orderId = order.Id });
 
 
                     }
-                    return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { OrderId = (int)id, ErrorMsg = Op?.OperationResult });
+                    return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { OrderId = id, ErrorMsg = operation?.OperationResult });
                 }
 
             }
@@ -213,43 +209,41 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
         public async Task<IActionResult> CancelOrder(long paymentid)
         {
             var id = 0;
-            string BaseURL = _NexiPaymentSettings.BaseURL;
-            string ApiKey = _NexiPaymentSettings.ApiKey;
-            var t = _orderNoteRepository.Table.Where(notes => notes.Note == $"Nexi paymentid={paymentid}").Select(notes => notes.OrderId);
-            if (!t.Any())
+            var orderIds = _orderNoteRepository.Table.Where(notes => notes.Note == $"Nexi paymentid={paymentid}").Select(notes => notes.OrderId);
+            if (!orderIds.Any())
             {
                 _logger.InsertLog(LogLevel.Warning, "Nexi return without orderid", "");
                 return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { ErrorMsg = "No order ID" });
             }
-            id = t.FirstOrDefault();
-            var myOrder = await _orderService.GetOrderByIdAsync(id);
-            if (myOrder != null)
+            id = orderIds.FirstOrDefault();
+            var order = await _orderService.GetOrderByIdAsync(id);
+            if (order != null)
             {
-                RestClient client = new RestClient(BaseURL + $"/orders/{id}");
+                RestClient client = new RestClient(_NexiPaymentSettings.BaseURL + $"/orders/{id}");
                 var request = new RestRequest(Method.GET);
 
 
-                request.AddHeader("Correlation-Id", myOrder.OrderGuid.ToString());
-                request.AddHeader("X-API-KEY", ApiKey);
+                request.AddHeader("Correlation-Id", order.OrderGuid.ToString());
+                request.AddHeader("X-API-KEY", _NexiPaymentSettings.ApiKey);
                 IRestResponse<PaymentResult> response = client.Execute<PaymentResult>(request);
                 if (response.IsSuccessful)
                 {
-                    var Op = response.Data.Operations.FirstOrDefault(c => c.OperationId == paymentid.ToString());
-                    if (Op != null)
+                    var operation = response.Data.Operations.FirstOrDefault(c => c.OperationId == paymentid.ToString());
+                    if (operation != null)
                     {
-                        var orderNotes = new OrderNote()
+                        var orderNote = new OrderNote()
                         {
                             CreatedOnUtc = DateTime.UtcNow,
-                            OrderId = myOrder.Id,
+                            OrderId = order.Id,
                             DisplayToCustomer = false,
                             Note = "Customer return without pay"
                         };
                         await Task.Run(async () =>
                         {
-                            await _orderService.InsertOrderNoteAsync(orderNotes);
+                            await _orderService.InsertOrderNoteAsync(orderNote);
                         });
 
-                        return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { OrderId = (int)id, ErrorMsg = Op.OperationResult });
+                        return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { OrderId = id, ErrorMsg = operation.OperationResult });
                     }
                    
 
@@ -260,13 +254,13 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
 
         }
 
-        public IActionResult Error(NexiModel c)
+        public IActionResult Error(NexiModel error)
         {
 
-            if (c.s > 0)
+            if (error.s > 0)
             {
 
-                var paymentId = c.s;
+                var paymentId = error.s;
 
                 var orderId = 0;
                 RestClient client = new RestClient(_NexiPaymentSettings.BaseURL);
@@ -291,7 +285,7 @@ namespace Nop.Plugin.Payments.Nexi.Controllers
             }
             else
             {
-                return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { ErrorMsg = c.message, OrderId = c.OrderId });
+                return View("~/Plugins/Payments.Nexi/Views/PaymentNexi/NComplete.cshtml", new ConfirmModel() { ErrorMsg = error.message, OrderId = error.OrderId });
             }
 
         }
